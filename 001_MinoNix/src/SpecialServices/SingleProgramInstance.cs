@@ -1,0 +1,90 @@
+using System;
+using System.Threading;
+using System.Reflection;
+using System.Runtime.InteropServices;
+
+namespace MinoNix.SpecialServices
+{
+	/// <summary>
+	/// Claims a named mutex per executable name (plus an optional identifier); IsSingleInstance is
+	/// true only for the copy that created and owns it.
+	/// </summary>
+	public class SingleProgramInstance : IDisposable
+	{
+		const int SW_RESTORE = 9;
+
+		Mutex _processSync;
+		bool _owned = false;
+
+		[DllImport("user32.dll")]
+		static extern bool SetForegroundWindow(IntPtr hWnd);
+
+		[DllImport("User32.DLL")]
+		static extern bool ShowWindowAsync(
+			IntPtr hWnd,
+			int nCmdShow);
+
+		[DllImport("user32.DLL")]
+		static extern bool IsIconic(IntPtr hWnd);
+
+		public SingleProgramInstance()
+		{
+			_processSync = new System.Threading.Mutex(
+				true,
+				Assembly.GetExecutingAssembly().GetName().Name,
+				out _owned);
+		}
+
+		public SingleProgramInstance(string identifier)
+		{
+			_processSync = new System.Threading.Mutex(
+				true,
+				Assembly.GetExecutingAssembly().GetName().Name + identifier,
+				out _owned);
+		}
+
+		/// <summary>
+		/// The finalizer may run on a thread other than the one that acquired the mutex, where
+		/// ReleaseMutex throws; calling Dispose avoids that path.
+		/// </summary>
+		~SingleProgramInstance()
+		{
+			Release();
+		}
+
+		public bool IsSingleInstance
+		{
+			get
+			{
+				return _owned;
+			}
+		}
+
+		public void RaiseOtherProcess()
+		{
+		}
+
+		void Release()
+		{
+			//If owned, cleanup mutex
+			if (_owned)
+			{
+				//Release here and now, so appl with out clean will still work
+				_processSync.ReleaseMutex();
+				// Cleared so that Dispose followed by the finalizer, or a repeated Dispose,
+				// releases the mutex only once.
+				_owned = false;
+			}
+		}
+
+		#region IDisposable Members
+
+		public void Dispose()
+		{
+			Release();
+
+			GC.SuppressFinalize(this);
+		}
+		#endregion
+	}
+}
