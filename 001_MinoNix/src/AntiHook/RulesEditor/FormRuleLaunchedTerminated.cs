@@ -53,7 +53,7 @@ namespace MinoNix.AntiHook.RulesEditor
             // Operation throws.
             ProcessCreatedTerminated process = this.m_RuleEntry.Target as ProcessCreatedTerminated;
             // Any operation other than Launched gets the terminated title.
-            if (process.Operation == ProcessCreatedTerminated.Operations.Launched)
+            if (process.Operation == ProcessCreatedTerminatedType.Created)
             {
                 this.Text = "Launched process settings";
             }

@@ -651,7 +651,7 @@ namespace MinoNix.AntiHook.RulesEditor
 
 				string txt;
 				// Any operation other than Created is worded as "terminate".
-				if (target.Operation == ProcessActionOperation.Created)
+				if (target.Operation == ProcessCreatedTerminatedType.Created)
 				{
 					txt = "launch";
 				}
@@ -683,7 +683,7 @@ namespace MinoNix.AntiHook.RulesEditor
 					= m_Target as ProcessCreatedTerminated;
 
 				string txt;
-				if (target.Operation == ProcessActionOperation.Created)
+				if (target.Operation == ProcessCreatedTerminatedType.Created)
 				{
 					txt = "launch";
 				}
