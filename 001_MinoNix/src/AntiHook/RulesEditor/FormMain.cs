@@ -663,6 +663,7 @@ namespace MinoNix.AntiHook.RulesEditor
 		[STAThread]
 		static void Main()
 		{
+			Application.ThreadException += new ThreadExceptionEventHandler(ThreadExceptionHandler);
 			// The named instance allows only one editor to run. A second launch calls
 			// RaiseOtherProcess and returns without opening a form.
 			using(SingleProgramInstance spi = new SingleProgramInstance("x5k6yz"))

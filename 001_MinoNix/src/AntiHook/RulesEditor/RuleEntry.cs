@@ -553,6 +553,22 @@ namespace MinoNix.AntiHook.RulesEditor
 		{
 		}
 
+		/// <summary>
+		/// Like registry rules, hook rules keep the enabled flag on the host: the target is built
+		/// from the host's fields and is not stored.
+		/// </summary>
+		public override bool EntryEnabled
+		{
+			get
+			{
+				return m_Host.EntryEnabled;
+			}
+			set
+			{
+				m_Host.EntryEnabled = value;
+			}
+		}
+
 		public override bool Allowed
 		{
 			get
