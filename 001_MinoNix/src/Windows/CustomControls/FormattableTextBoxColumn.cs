@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace MinoNix.Windows.CustomControls
@@ -7,10 +8,24 @@ namespace MinoNix.Windows.CustomControls
     /// </summary>
     public class FormattableTextBoxColumn : DataGridTextBoxColumn
     {
+        private bool m_bEditable = true;
+
         public bool Editable
         {
-            get { return !ReadOnly; }
-            set { ReadOnly = !value; }
+            get { return m_bEditable; }
+            set { m_bEditable = value; }
+        }
+
+        /// <summary>
+        /// A cell that is not editable gets no edit box.
+        /// </summary>
+        protected override void Edit(CurrencyManager source, int rowNum, Rectangle bounds, bool readOnly,
+            string displayText, bool cellIsVisible)
+        {
+            if (m_bEditable)
+            {
+                base.Edit(source, rowNum, bounds, readOnly, displayText, cellIsVisible);
+            }
         }
     }
 }
