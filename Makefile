@@ -4,7 +4,7 @@
 # make start    builds, then starts the editor on the stand-in store (under Xvfb without a display)
 # make install / make uninstall   play the setup host's install / uninstall of InstallerHelper
 BUILD = $(CURDIR)/build
-PACKAGES = $(shell dotnet nuget locals global-packages --list | sed 's/^global-packages: //')
+PACKAGES = $(shell dotnet nuget locals global-packages --list | sed -n 's/^global-packages: //p')
 # The store that the AHDA stand-in keeps.
 AHDA_STORE ?= $(BUILD)/rules.xml
 # The editor joins paths with backslashes, Mono finds the kernel32 stand-in only when it is

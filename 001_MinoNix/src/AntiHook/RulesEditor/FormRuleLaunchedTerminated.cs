@@ -52,7 +52,7 @@ namespace MinoNix.AntiHook.RulesEditor
             // Target must be a ProcessCreatedTerminated; otherwise `as` yields null and reading
             // Operation throws.
             ProcessCreatedTerminated process = this.m_RuleEntry.Target as ProcessCreatedTerminated;
-            // Any operation other than Launched gets the terminated title.
+            // Any operation other than Created gets the terminated title.
             if (process.Operation == ProcessCreatedTerminatedType.Created)
             {
                 this.Text = "Launched process settings";
