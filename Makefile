@@ -20,8 +20,9 @@ $(BUILD)/lib%.so: stubs/%.c
 	mkdir -p $(BUILD)
 	gcc -shared -fPIC -Wall -O2 -o $@ $<
 
+# PathHelper reads SystemRoot once, so the tests' system folder is set for the whole run.
 test: all registry
-	@cd tests/bin && xvfb-run -a env $(RUN) LD_LIBRARY_PATH=$(BUILD) \
+	@cd tests/bin && xvfb-run -a env $(RUN) LD_LIBRARY_PATH=$(BUILD) SystemRoot=$(CURDIR)/tests/bin/Windows \
 		mono $(PACKAGES)/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe Tests.dll -noshadow -xml $(BUILD)/results.xml; \
 	status=$$?; \
 	python3 -c "import xml.etree.ElementTree as T; a = T.parse('$(BUILD)/results.xml').getroot().find('assembly'); print(a.get('passed') + ' passed, ' + a.get('failed') + ' failed')"; \

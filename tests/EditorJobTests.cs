@@ -177,34 +177,74 @@ namespace Tests
         }
 
         [Fact]
-        public void RemovedRulesOfEveryKindLeaveTheStore()
+        public void RemoveEntryTakesTheClickedRuleOfEachPageOutOfTheGridAndTheStore()
         {
             Store.Load();
             int[] counts = Store.Kinds.Select(kind => Store.List(kind).Count).ToArray();
-            foreach (XmlEntityType kind in Store.Kinds)
+            using (FormMain form = new FormMain())
             {
-                RuleEditor.Instance.Remove((RuleEntry)Store.List(kind)[0], true);
-            }
-            Assert.Equal(counts.Select(count => count - 1), Store.Kinds.Select(kind => Store.List(kind).Count));
+                form.Show();
+                IconPanel rules = Store.Field<IconPanel>(form, "m_ipRules");
+                for (int i = 0; i < Store.Kinds.Length; i++)
+                {
+                    Store.Call(rules.Controls[i * 2 + 1], "OnClick", EventArgs.Empty);
+                    DataGrid grid = (DataGrid)Store.Field<TabControl>(form, "m_TabControl").TabPages[0].Controls[0];
+                    Click(form, grid, 0, 3);
+                    AnswerYes(form, "miRemoveEntry_Click");
 
-            Store.SaveAndReload();
+                    Assert.Equal(counts[i] - 1, grid.VisibleRowCount);
+                }
+                Assert.True(Store.Field<Button>(form, "btnApply").Enabled);
+                Store.Call(form, "btnApply_Click", null, EventArgs.Empty);
+            }
+
+            RuleEditor.Instance.LoadFromDatabase();
 
             Assert.Equal(counts.Select(count => count - 1), Store.Kinds.Select(kind => Store.List(kind).Count));
         }
 
         [Fact]
-        public void RemoveAllEmptiesOnlyThatPageInTheStore()
+        public void RemoveAllEmptiesOnlyTheShownPageInTheGridAndTheStore()
         {
             Store.Load();
-            Store.List(XmlEntityType.DllBeingLoaded).Clear();
-            Store.List(XmlEntityType.LaunchedAndTerminatedProcesses).Clear();
+            using (FormMain form = new FormMain())
+            {
+                form.Show();
+                Store.Call(Store.Field<IconPanel>(form, "m_ipRules").Controls[5 * 2 + 1], "OnClick", EventArgs.Empty);
+                DataGrid grid = (DataGrid)Store.Field<TabControl>(form, "m_TabControl").TabPages[0].Controls[0];
+                Click(form, grid, 1, 3);
+                AnswerYes(form, "miRemoveAll_Click");
 
-            Store.SaveAndReload();
+                Assert.Equal(0, grid.VisibleRowCount);
+                Assert.True(Store.Field<Button>(form, "btnApply").Enabled);
+                Store.Call(form, "btnApply_Click", null, EventArgs.Empty);
+            }
 
-            Assert.Empty(Store.List(XmlEntityType.DllBeingLoaded));
+            RuleEditor.Instance.LoadFromDatabase();
+
             Assert.Empty(Store.List(XmlEntityType.LaunchedAndTerminatedProcesses));
-            Assert.Single(Store.List(XmlEntityType.ProcessBeingModified));
-            Assert.Equal(2, Store.List(XmlEntityType.LoadAtStartup).Count);
+            Assert.Equal(3, Store.List(XmlEntityType.DllBeingLoaded).Count);
+        }
+
+        // Calls a handler of the form and answers its confirmation with Yes, as the user does; a
+        // message box after it, such as an error, is answered with No.
+        private static void AnswerYes(FormMain form, string handler)
+        {
+            DialogResult answer = DialogResult.Yes;
+            using (Timer timer = new Timer())
+            {
+                timer.Interval = 50;
+                timer.Tick += delegate
+                {
+                    foreach (Form open in Application.OpenForms.Cast<Form>().Where(open => open.Modal).ToArray())
+                    {
+                        open.DialogResult = answer;
+                        answer = DialogResult.No;
+                    }
+                };
+                timer.Start();
+                Store.Call(form, handler, null, EventArgs.Empty);
+            }
         }
 
         [Fact]

@@ -56,6 +56,32 @@ namespace Tests
         }
 
         [Fact]
+        public void PathPlaceholdersAreExpandedOnLoadAndPutBackOnSave()
+        {
+            // The test command sets SystemRoot for the whole run, as PathHelper reads it once; its
+            // folder and files are made here.
+            string systemRoot = Environment.GetEnvironmentVariable("SystemRoot");
+            Directory.CreateDirectory(Path.Combine(systemRoot, "system32"));
+            File.WriteAllText(Path.Combine(systemRoot, "explorer.exe"), string.Empty);
+            File.WriteAllText(Path.Combine(systemRoot, "system32", "hook.dll"), string.Empty);
+            string[] stored = { @"*programfiles*\app\app.exe", @"*SystemRoot*\explorer.exe", @"*SystemRootSystem32*\hook.dll" };
+            string programFiles = new DirectoryInfo(systemRoot).Parent.Name + "Program Files";
+            string[] expanded = { programFiles + @"\app\app.exe", systemRoot + @"\explorer.exe", systemRoot + @"\system32\hook.dll" };
+            string path = Store.Load();
+            File.WriteAllText(path, "<root><CanStartAnyList>" + string.Concat(stored.Select(name => string.Format(
+                "<CanStartAny><EntryEnabled>true</EntryEnabled><ProcessName>{0}</ProcessName><CheckSum></CheckSum><Allow>true</Allow></CanStartAny>",
+                name))) + "</CanStartAnyList></root>");
+
+            RuleEditor.Instance.LoadFromDatabase();
+
+            Assert.Equal(expanded, Store.List(XmlEntityType.CanStartAny).Cast<RuleEntry>().Select(rule => rule.Host.PathAndName));
+
+            RuleEditor.Instance.SaveToDatabase();
+
+            Assert.Equal(stored, Regex.Matches(File.ReadAllText(path), "<ProcessName>(.*)</ProcessName>").Cast<Match>().Select(match => match.Groups[1].Value));
+        }
+
+        [Fact]
         public void MissingStoreLeavesEveryListEmpty()
         {
             File.Delete(Store.Load());

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
 using MinoNix.AntiHook.RulesEditor;
 using Xunit;
 
@@ -23,6 +25,13 @@ namespace Tests
             XmlEntityType.CanStartAny, XmlEntityType.CanBeStartedByAny, XmlEntityType.CanTerminateAny,
             XmlEntityType.CanBeTerminatedByAny
         };
+
+        // Registered as FormMain.Main does, so that a page of a closed form that repaints late
+        // doesn't end the message box of the next test.
+        static Store()
+        {
+            Application.ThreadException += new ThreadExceptionEventHandler(FormMain.ThreadExceptionHandler);
+        }
 
         public static string Load()
         {

@@ -1770,8 +1770,8 @@ namespace MinoNix.AntiHook.RulesEditor
 					RuleEntryList ruleList = currDataGrid.DataSource as RuleEntryList;
 					// Empties the bound list object itself and rebinds it, so the grid shows no
 					// rows and the context menu hides its items from then on.
-					ruleList.Clear();
 					currDataGrid.CurrentRowIndex = -1;
+					ruleList.Clear();
 					currDataGrid.DataSource = null;
 					currDataGrid.DataSource = ruleList;
 					currDataGrid.Update();
