@@ -9,9 +9,10 @@ namespace Tests
 {
     public class InstallerTests
     {
+        // The name has capitals, as an install folder may have.
         private static string NewFolder()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "setup-" + Guid.NewGuid().ToString("N"));
+            string folder = Path.Combine(Path.GetTempPath(), "Setup-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             return folder;
         }
@@ -47,7 +48,7 @@ namespace Tests
         }
 
         [Fact]
-        public void UninstallEndsTheProcessesNamedRulesEditorOnly()
+        public void UninstallEndsTheProcessesNamedRulesEditorOnlyAndDeletesTheFilesOfTheFolder()
         {
             string folder = NewFolder();
             File.WriteAllText(Path.Combine(folder, "RulesEditor.exe"), string.Empty);
@@ -55,12 +56,16 @@ namespace Tests
             File.Copy("/bin/sleep", Path.Combine(folder, "OtherProgram"));
             Process editor = Process.Start(Path.Combine(folder, "RulesEditor"), "60");
             Process other = Process.Start(Path.Combine(folder, "OtherProgram"), "60");
+            Directory.CreateDirectory(Path.Combine(folder, "Data"));
+            File.WriteAllText(Path.Combine(folder, "Data", "kept.txt"), string.Empty);
 
             SetupHost.Run(Path.Combine(folder, "InstallerHelper.dll"), "uninstall");
 
             Assert.True(editor.WaitForExit(10000));
             Assert.False(other.HasExited);
             other.Kill();
+            Assert.Empty(Directory.GetFiles(folder));
+            Assert.True(File.Exists(Path.Combine(folder, "Data", "kept.txt")));
         }
     }
 }

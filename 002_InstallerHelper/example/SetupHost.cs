@@ -19,7 +19,10 @@ namespace InstallerHelper
         public static void Run(string assemblyPath, string action)
         {
             SetupHost installer = new SetupHost();
-            installer.Context = new InstallContext(null, new string[] { "assemblypath=" + assemblyPath, "action=" + action });
+            // Set directly: Mono's InstallContext lower-cases the values of a command line.
+            installer.Context = new InstallContext();
+            installer.Context.Parameters["assemblypath"] = assemblyPath;
+            installer.Context.Parameters["action"] = action;
             IDictionary state = new Hashtable();
             if (action == "install")
             {

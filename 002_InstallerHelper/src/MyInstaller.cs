@@ -151,6 +151,7 @@ namespace InstallerHelper
             action = Context.Parameters["action"];
 			if(action == "uninstall")
 			{
+				DeleteFilesOnUninstall(direcotyPath);
 			}
 			base.Uninstall (stateSaver);
 		}
