@@ -13,7 +13,7 @@ RUN = MONO_IOMAP=all LD_PRELOAD=$(BUILD)/libkernel32.so AHDA_STORE=$(AHDA_STORE)
 # Windows' key for the browser's folder, in Mono's registry (run as root).
 IEXPLORE_KEY = /etc/mono/registry/ClassesRoot/clsid/{0002df01-0000-0000-c000-000000000046}/localserver32
 
-all: $(BUILD)/libAHDA.so $(BUILD)/libkernel32.so
+all: $(BUILD)/libAHDA.so $(BUILD)/libkernel32.so $(BUILD)/libuser32.so
 	dotnet build tests/Tests.csproj
 
 $(BUILD)/lib%.so: stubs/%.c

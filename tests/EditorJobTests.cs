@@ -1,8 +1,11 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using MinoNix.AntiHook.RulesEditor;
+using MinoNix.SpecialServices;
 using OutlookBar;
 using Xunit;
 
@@ -270,6 +273,32 @@ namespace Tests
 
             Assert.Equal("Host program is disallowed to install a WH_KEYBOARD system wide hook",
                 ((RuleEntry)Store.List(XmlEntityType.WindowsHook)[0]).WhoDoesWhat);
+        }
+
+        [Fact]
+        public void SecondEditorBringsTheRunningOneForward()
+        {
+            string log = Path.Combine(Path.GetTempPath(), "user32-" + Guid.NewGuid().ToString("N") + ".log");
+            Environment.SetEnvironmentVariable("USER32_LOG", log);
+            // Mono's named mutex is process-local, so two instances here stand for two editors.
+            using (new SingleProgramInstance("x5k6yz"))
+            using (SingleProgramInstance spi = new SingleProgramInstance("x5k6yz"))
+            {
+                Assert.False(spi.IsSingleInstance);
+                // No other process of this program: nothing is asked of the window manager.
+                spi.RaiseOtherProcess();
+                Assert.False(File.Exists(log));
+
+                string folder = Path.Combine(Path.GetTempPath(), "editor-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(folder);
+                File.Copy("/bin/sleep", Path.Combine(folder, "RulesEditor"));
+                Process editor = Process.Start(Path.Combine(folder, "RulesEditor"), "60");
+                spi.RaiseOtherProcess();
+                editor.Kill();
+            }
+
+            // The stand-in has no windows, so none is minimized and none restored.
+            Assert.Equal(new[] { "IsIconic(0)", "SetForegroundWindow(0)" }, File.ReadAllLines(log));
         }
 
         [Fact]

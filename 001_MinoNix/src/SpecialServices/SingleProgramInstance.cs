@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Threading;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -60,8 +61,27 @@ namespace MinoNix.SpecialServices
 			}
 		}
 
+		/// <summary>
+		/// Brings the main window of the other running copy of this program forward, and restores
+		/// it first when it is minimized.
+		/// </summary>
 		public void RaiseOtherProcess()
 		{
+			int currentId = Process.GetCurrentProcess().Id;
+			// The other copy is found by the executing assembly's name, as the mutex is named.
+			foreach (Process other in Process.GetProcessesByName(Assembly.GetExecutingAssembly().GetName().Name))
+			{
+				if (other.Id != currentId)
+				{
+					IntPtr hWnd = other.MainWindowHandle;
+					if (IsIconic(hWnd))
+					{
+						ShowWindowAsync(hWnd, SW_RESTORE);
+					}
+					SetForegroundWindow(hWnd);
+					return;
+				}
+			}
 		}
 
 		void Release()
