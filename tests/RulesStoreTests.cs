@@ -1,8 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
+using Microsoft.Win32;
 using MinoNix.AntiHook.RulesEditor;
 using Xunit;
 
@@ -27,7 +29,7 @@ namespace Tests
                 Assert.Equal(ids[i], Store.List(Store.Kinds[i]).Cast<RuleEntry>().Select(e => e.Id));
             }
 
-            RuleEditor.Instance.SaveToDatabase();
+            Assert.True(RuleEditor.Instance.SaveToDatabase());
 
             string[] saved = File.ReadAllLines(path);
             string[] original = File.ReadAllLines("rules.xml");
@@ -64,14 +66,28 @@ namespace Tests
             Directory.CreateDirectory(Path.Combine(systemRoot, "system32"));
             File.WriteAllText(Path.Combine(systemRoot, "explorer.exe"), string.Empty);
             File.WriteAllText(Path.Combine(systemRoot, "system32", "hook.dll"), string.Empty);
-            string[] stored = { @"*programfiles*\app\app.exe", @"*SystemRoot*\explorer.exe", @"*SystemRootSystem32*\hook.dll" };
+            // The browser stand-in, as the test command's registry key names it.
+            string browser = Path.GetFullPath(Path.Combine("..", "..", "stubs"));
+            string[] stored = { @"*programfiles*\app\app.exe", @"*SystemRoot*\explorer.exe", @"*SystemRootSystem32*\hook.dll", @"*InternetExplorerDirectory*\iexplore.exe" };
             string programFiles = new DirectoryInfo(systemRoot).Parent.Name + "Program Files";
-            string[] expanded = { programFiles + @"\app\app.exe", systemRoot + @"\explorer.exe", systemRoot + @"\system32\hook.dll" };
+            string[] expanded = { programFiles + @"\app\app.exe", systemRoot + @"\explorer.exe", systemRoot + @"\system32\hook.dll", browser + @"\iexplore.exe" };
             string path = Store.Load();
             File.WriteAllText(path, "<root><CanStartAnyList>" + string.Concat(stored.Select(name => string.Format(
                 "<CanStartAny><EntryEnabled>true</EntryEnabled><ProcessName>{0}</ProcessName><CheckSum></CheckSum><Allow>true</Allow></CanStartAny>",
                 name))) + "</CanStartAnyList></root>");
 
+            // The browser's folder comes from its registry key and is kept once found, so the test
+            // forgets it after each change of the key. Without the key the store still loads.
+            const string browserKey = @"CLSID\{0002DF01-0000-0000-C000-000000000046}\LocalServer32";
+            FieldInfo browserFolder = typeof(PathHelper).GetField("m_InternetExplorerDirectory", BindingFlags.NonPublic | BindingFlags.Instance);
+            Registry.ClassesRoot.DeleteSubKeyTree(browserKey, false);
+            browserFolder.SetValue(PathHelper.Instance, string.Empty);
+            RuleEditor.Instance.LoadFromDatabase();
+            using (RegistryKey key = Registry.ClassesRoot.CreateSubKey(browserKey))
+            {
+                key.SetValue(string.Empty, Path.Combine(browser, "iexplore.exe"));
+            }
+            browserFolder.SetValue(PathHelper.Instance, string.Empty);
             RuleEditor.Instance.LoadFromDatabase();
 
             Assert.Equal(expanded, Store.List(XmlEntityType.CanStartAny).Cast<RuleEntry>().Select(rule => rule.Host.PathAndName));

@@ -132,9 +132,8 @@ namespace MinoNix.AntiHook.RulesEditor
 				// get all modules used by the process
 				CInspectedModuleMarshaller moduleMarshaller = new CInspectedModuleMarshaller();
 				string inspectedModulesXml = string.Empty;
-				// The search runs on the full input xml, not on unformattedXml, so it finds the
-				// first InspectedModules tag anywhere in that text.
-				if (XmlUtil.ExtractValueBetweenTags(xml, "InspectedModules", out inspectedModulesXml))
+				// The search runs on this entry's own text, so another entry's modules are not taken.
+				if (XmlUtil.ExtractValueBetweenTags(unformattedXml, "InspectedModules", out inspectedModulesXml))
 				{
 					if (inspectedModulesXml != string.Empty)
 					{
@@ -161,8 +160,8 @@ namespace MinoNix.AntiHook.RulesEditor
 				// get all processes attacked by the process
 				CAttackedProcessMarshaller processMarshaller = new CAttackedProcessMarshaller();
 				string attackedProcessesXml = string.Empty;
-				// Like the module list, this searches the whole input xml.
-				if (XmlUtil.ExtractValueBetweenTags(xml, "AttackedProcesses", out attackedProcessesXml))
+				// Like the module list, this searches this entry's own text.
+				if (XmlUtil.ExtractValueBetweenTags(unformattedXml, "AttackedProcesses", out attackedProcessesXml))
 				{
 					if (attackedProcessesXml != string.Empty)
 					{

@@ -467,7 +467,8 @@ namespace MinoNix.AntiHook.RulesEditor
             strContents += XmlUtil.GetEndTag("root") + strNewLine;
             // The store is always written encrypted, because m_bEncrypted is always true.
             Save(m_bEncrypted, strContents);
-            
+            // The native Save reports no failure; reaching here means the store was handed over.
+            bRet = true;
 
             return bRet;
         }

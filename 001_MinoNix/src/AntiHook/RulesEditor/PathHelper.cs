@@ -96,14 +96,13 @@ namespace MinoNix.AntiHook.RulesEditor
 
 				RegistryKey regRootKey = Registry.ClassesRoot;
 
-				// OpenSubKey returns null when the key is absent, so the Close in the finally
-				// block depends on the key existing.
+				// OpenSubKey returns null when the key is absent; the directory then stays empty.
 				RegistryKey regKey
 					= regRootKey.OpenSubKey(keyName);
 		
 				try
 				{
-					object regValue = regKey.GetValue(String.Empty);
+					object regValue = regKey == null ? null : regKey.GetValue(String.Empty);
 			
 					if (regValue != null
 						&&
@@ -113,18 +112,18 @@ namespace MinoNix.AntiHook.RulesEditor
 							= regValue as String;
 
 						// The registry value may be quoted, e.g.
-						// "C:\PROGRA~1\INTERN~1\iexplore.exe"; quotes are stripped but the file
-						// name is kept, so this is the executable path rather than a bare
-						// directory.
+						// "C:\PROGRA~1\INTERN~1\iexplore.exe"; quotes and the file name are
+						// stripped, leaving the directory.
 						m_InternetExplorerDirectory
-							= m_InternetExplorerDirectory.Replace(
+							= Path.GetDirectoryName(m_InternetExplorerDirectory.Replace(
 								"\"",
-								String.Empty);
+								String.Empty));
 					}					
 				}
 				finally
 				{
-					regKey.Close();
+					if (regKey != null)
+						regKey.Close();
 				}
 			}
 
@@ -403,8 +402,8 @@ namespace MinoNix.AntiHook.RulesEditor
 				}
 				else if (programs != String.Empty)
 				{
-					// ".exe" is appended even when the input matched on "dll".
-					programs += ".exe";
+					// The extension that matched, exe or dll, is put back.
+					programs += "." + match.Groups[2].Value;
 				}
 				else
 				{
