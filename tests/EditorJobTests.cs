@@ -204,6 +204,17 @@ namespace Tests
             RuleEditor.Instance.LoadFromDatabase();
 
             Assert.Equal(counts.Select(count => count - 1), Store.Kinds.Select(kind => Store.List(kind).Count));
+
+            // A process rule takes only the attacked process, not a module of the same path.
+            CInspectedProcess host = new CInspectedProcess(@"C:\dir\host.exe");
+            host.AddModule(new CInspectedModule(@"C:\dir\shared.exe"));
+            host.AddProcess(new CAttackedProcess(@"C:\dir\shared.exe"));
+            File.WriteAllText(Store.Load(), "<root><InspectedProcesses>" + new CInspectedProcessMarshaller().Serialize(host, 2) + "</InspectedProcesses></root>");
+            RuleEditor.Instance.LoadFromDatabase();
+            RuleEditor.Instance.Remove((RuleEntry)Store.List(XmlEntityType.ProcessBeingModified)[0], true);
+            Store.SaveAndReload();
+            Assert.Single(Store.List(XmlEntityType.DllBeingLoaded));
+            Assert.Empty(Store.List(XmlEntityType.ProcessBeingModified));
         }
 
         [Fact]

@@ -294,7 +294,8 @@ namespace MinoNix.AntiHook.RulesEditor
             {
                 bool bFound = false;
                 // Both rule kinds share this branch because their target is an XmlFileModule;
-                // modules are searched before attacked processes, and the first path match wins.
+                // modules are searched only for a DLL rule, so that a process rule never takes a
+                // module of the same path.
                 XmlFileModule xfm = ruleEntry.Target as XmlFileModule;
 
                 foreach (CInspectedProcess inspectProc in m_dbmgr.InspectedProcesses)
@@ -305,7 +306,7 @@ namespace MinoNix.AntiHook.RulesEditor
                     // it's RuleEntryDllBeingLoaded
                     foreach (CInspectedModule inspMod in inspectProc.InspectedModules)
                     {
-                        if (inspMod.PathAndName.ToLower() == xfm.PathAndName.ToLower())
+                        if (ruleEntry is RuleEntryDllBeingLoaded && inspMod.PathAndName.ToLower() == xfm.PathAndName.ToLower())
                         {
                             // Removing and then breaking straight away keeps the enumeration from
                             // continuing over the changed collection.
