@@ -22,7 +22,7 @@ $(BUILD)/lib%.so: stubs/%.c
 
 # PathHelper reads SystemRoot once, so the tests' system folder is set for the whole run.
 test: all registry
-	@cd tests/bin && xvfb-run -a env $(RUN) LD_LIBRARY_PATH=$(BUILD) SystemRoot=$(CURDIR)/tests/bin/Windows \
+	@rm -f $(BUILD)/results.xml; cd tests/bin && xvfb-run -a env $(RUN) LD_LIBRARY_PATH=$(BUILD) SystemRoot=$(CURDIR)/tests/bin/Windows \
 		mono $(PACKAGES)/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe Tests.dll -noshadow -xml $(BUILD)/results.xml; \
 	status=$$?; \
 	python3 -c "import xml.etree.ElementTree as T; a = T.parse('$(BUILD)/results.xml').getroot().find('assembly'); print(a.get('passed') + ' passed, ' + a.get('failed') + ' failed')"; \

@@ -310,6 +310,12 @@ namespace Tests
 
             // The stand-in has no windows, so none is minimized and none restored.
             Assert.Equal(new[] { "IsIconic(0)", "SetForegroundWindow(0)" }, File.ReadAllLines(log));
+
+            // An owner that is never disposed is finalized on another thread without ending the
+            // program.
+            new Action(() => new SingleProgramInstance("undisposed"))();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
         }
 
         [Fact]

@@ -45,12 +45,12 @@ namespace MinoNix.SpecialServices
 		}
 
 		/// <summary>
-		/// The finalizer may run on a thread other than the one that acquired the mutex, where
-		/// ReleaseMutex throws; calling Dispose avoids that path.
+		/// The finalizer runs on a thread other than the one that acquired the mutex, where
+		/// ReleaseMutex throws, so it only closes the handle; Dispose releases the mutex.
 		/// </summary>
 		~SingleProgramInstance()
 		{
-			Release();
+			_processSync.Close();
 		}
 
 		public bool IsSingleInstance
@@ -102,6 +102,7 @@ namespace MinoNix.SpecialServices
 		public void Dispose()
 		{
 			Release();
+			_processSync.Close();
 
 			GC.SuppressFinalize(this);
 		}
