@@ -72,6 +72,7 @@ namespace MinoNix.AntiHook.RulesEditor
             {
                 Icon fileIcon = IconReader.GetFileIcon(this.m_RuleEntry.Host.FullModuleName, IconReader.EnumIconSize.Small, false);
                 this.pbHostFileIcon.Image = fileIcon.ToBitmap();
+                fileIcon.Dispose();
             }
             this.tbHostFileLocation.Text = this.m_RuleEntry.Host.FullModuleName;
             string fileVersion;

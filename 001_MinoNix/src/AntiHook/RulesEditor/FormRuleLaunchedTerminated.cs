@@ -71,6 +71,7 @@ namespace MinoNix.AntiHook.RulesEditor
             {
                 Icon fileIcon = IconReader.GetFileIcon(this.m_RuleEntry.Host.FullModuleName, IconReader.EnumIconSize.Small, false);
                 this.pbHostFileIcon.Image = fileIcon.ToBitmap();
+                fileIcon.Dispose();
             }
             this.tbHostFileLocation.Text = this.m_RuleEntry.Host.FullModuleName;
             string fileVersion;
@@ -103,6 +104,7 @@ namespace MinoNix.AntiHook.RulesEditor
             {
                 Icon icon2 = IconReader.GetFileIcon(target.FullModuleName, IconReader.EnumIconSize.Small, false);
                 this.pbTargetFileIcon.Image = icon2.ToBitmap();
+                icon2.Dispose();
             }
             this.tbTargetFileLocation.Text = target.FullModuleName;
             if (info.Exists)

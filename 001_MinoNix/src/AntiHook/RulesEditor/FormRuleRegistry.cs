@@ -215,6 +215,7 @@ namespace MinoNix.AntiHook.RulesEditor {
 			if (hostFileInfo.Exists) {
 				System.Drawing.Icon ic = IconReader.GetFileIcon(m_RuleEntry.Host.FullModuleName, IconReader.EnumIconSize.Small, false);
 				pbHostFileIcon.Image       = ic.ToBitmap();
+				ic.Dispose();
 			}
 
 			tbHostFileLocation.Text	= m_RuleEntry.Host.FullModuleName;

@@ -271,6 +271,7 @@ namespace MinoNix.AntiHook.RulesEditor
 			{
 				System.Drawing.Icon icon = IconReader.GetFileIcon(m_RuleEntry.Host.FullModuleName, IconReader.EnumIconSize.Small, false);
 				pbHostFileIcon.Image = icon.ToBitmap();
+				icon.Dispose();
 			}
 			tbHostFileLocation.Text = m_RuleEntry.Host.FullModuleName;
 			string fVersion;
@@ -300,6 +301,7 @@ namespace MinoNix.AntiHook.RulesEditor
 			{
 				System.Drawing.Icon icon = IconReader.GetFileIcon(targetInfo.ModuleBeingInjected, IconReader.EnumIconSize.Small, false);
 				pbTargetFileIcon.Image = icon.ToBitmap();
+				icon.Dispose();
 			}
 			tbTargetFileLocation.Text = targetInfo.ModuleBeingInjected;
 			if(tempFileInfo.Exists)

@@ -316,6 +316,7 @@ namespace MinoNix.AntiHook.RulesEditor
 				Icon ico = IconReader.GetFileIcon(m_RuleEntry.Host.FullModuleName,
 					IconReader.EnumIconSize.Small, false);
 				this.pbHostFileIcon.Image = ico.ToBitmap();
+				ico.Dispose();
 			}
 			this.tbHostFileLocation.Text = m_RuleEntry.Host.FullModuleName;
 
@@ -344,6 +345,7 @@ namespace MinoNix.AntiHook.RulesEditor
 				Icon ico = IconReader.GetFileIcon(target.FullModuleName,
 					IconReader.EnumIconSize.Small, false);
 				this.pbTargetFileIcon.Image = ico.ToBitmap();
+				ico.Dispose();
 			}
 			this.tbTargetFileLocation.Text = target.FullModuleName;
 
