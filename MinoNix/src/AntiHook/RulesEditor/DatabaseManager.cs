@@ -275,7 +275,7 @@ namespace MinoNix.AntiHook.RulesEditor
 
 				// Inspected processes are read from the whole contents, not from a list tag. Each
 				// call returns the text after the element it consumed.
-				CInspectedProcessMarshaller marshaller1 = new CInspectedProcessMarshaller();
+				CInspectedProcessMarshaller inspectedProcessMarshaller = new CInspectedProcessMarshaller();
 				string strXml = strContents.ToString();
 				// The loop stops when Deserialize returns null, consumes nothing, or leaves no
 				// text. The unchanged-text check prevents an endless loop on input that is not
@@ -283,7 +283,7 @@ namespace MinoNix.AntiHook.RulesEditor
 				do
 				{
 					strData = strXml;
-                    CInspectedProcess process = (CInspectedProcess)marshaller1.Deserialize(strData, ref strXml);
+                    CInspectedProcess process = (CInspectedProcess)inspectedProcessMarshaller.Deserialize(strData, ref strXml);
 					if (process == null)
 						break;
 					m_InspectedProcesses.Add(process);
@@ -291,7 +291,7 @@ namespace MinoNix.AntiHook.RulesEditor
 
 				// One marshaller serves both RegistryModifiers and WindowsHookInstallers. Only the
 				// enclosing tag differs.
-				SuspiciousApplicationMarshaller marshaller2 = new SuspiciousApplicationMarshaller();
+				SuspiciousApplicationMarshaller suspiciousApplicationMarshaller = new SuspiciousApplicationMarshaller();
 				// Each section is looked up by its tag in the full contents, not in the text left
 				// by the previous loop.
 				XmlUtil.ExtractValueBetweenTags(strContents.ToString(), "RegistryModifiers", out strData);
@@ -299,7 +299,7 @@ namespace MinoNix.AntiHook.RulesEditor
 				do
 				{
 					strData = strXml;
-                    SuspiciousApplication process = (SuspiciousApplication)marshaller2.Deserialize(strData, ref strXml);
+                    SuspiciousApplication process = (SuspiciousApplication)suspiciousApplicationMarshaller.Deserialize(strData, ref strXml);
 					if (process == null)
 						break;
 					m_RegistryModifiers.Add(process);
@@ -310,67 +310,67 @@ namespace MinoNix.AntiHook.RulesEditor
 				do
 				{
 					strData = strXml;
-					SuspiciousApplication process = (SuspiciousApplication)marshaller2.Deserialize(strData, ref strXml);
+					SuspiciousApplication process = (SuspiciousApplication)suspiciousApplicationMarshaller.Deserialize(strData, ref strXml);
 					if (process == null)
 						break;
 					m_WindowsHookInstallers.Add(process);
 				} while (strData != strXml && strXml != string.Empty);
 
-				InitiatingProcessMarshaller marshaller3 = new InitiatingProcessMarshaller();
+				InitiatingProcessMarshaller initiatingProcessMarshaller = new InitiatingProcessMarshaller();
 				XmlUtil.ExtractValueBetweenTags(strContents.ToString(), "InitiatingProcessList", out strData);
 				strXml = strData;
 				do
 				{
 					strData = strXml;
-                    InitiatingProcess process = (InitiatingProcess)marshaller3.Deserialize(strData, ref strXml);
+                    InitiatingProcess process = (InitiatingProcess)initiatingProcessMarshaller.Deserialize(strData, ref strXml);
 					if (process == null)
 						break;
 					m_InitiatingProcessList.Add(process);
 				} while (strData != strXml && strXml != string.Empty);
 
-				CanStartAnyMarshaller marshaller5 = new CanStartAnyMarshaller();
+				CanStartAnyMarshaller canStartAnyMarshaller = new CanStartAnyMarshaller();
 				XmlUtil.ExtractValueBetweenTags(strContents.ToString(), "CanStartAnyList", out strData);
 				strXml = strData;
 				do
 				{
 					strData = strXml;
-                    CanStartAny process = (CanStartAny)marshaller5.Deserialize(strData, ref strXml);
+                    CanStartAny process = (CanStartAny)canStartAnyMarshaller.Deserialize(strData, ref strXml);
 					if (process == null)
 						break;
 					m_CanStartAnyList.Add(process);
 				} while (strData != strXml && strXml != string.Empty);
 
-				CanBeStartedByAnyMarshaller marshaller6 = new CanBeStartedByAnyMarshaller();
+				CanBeStartedByAnyMarshaller canBeStartedByAnyMarshaller = new CanBeStartedByAnyMarshaller();
 				XmlUtil.ExtractValueBetweenTags(strContents.ToString(), "CanBeStartedByAnyList", out strData);
 				strXml = strData;
 				do
 				{
 					strData = strXml;
-                    CanBeStartedByAny process = (CanBeStartedByAny)marshaller6.Deserialize(strData, ref strXml);
+                    CanBeStartedByAny process = (CanBeStartedByAny)canBeStartedByAnyMarshaller.Deserialize(strData, ref strXml);
 					if (process == null)
 						break;
 					m_CanBeStartedByAnyList.Add(process);
 				} while (strData != strXml && strXml != string.Empty);
 
-				CanTerminateAnyMarshaller marshaller7 = new CanTerminateAnyMarshaller();
+				CanTerminateAnyMarshaller canTerminateAnyMarshaller = new CanTerminateAnyMarshaller();
 				XmlUtil.ExtractValueBetweenTags(strContents.ToString(), "CanTerminateAnyList", out strData);
 				strXml = strData;
 				do
 				{
 					strData = strXml;
-                    CanTerminateAny process = (CanTerminateAny)marshaller7.Deserialize(strData, ref strXml);
+                    CanTerminateAny process = (CanTerminateAny)canTerminateAnyMarshaller.Deserialize(strData, ref strXml);
 					if (process == null)
 						break;
 					m_CanTerminateAnyList.Add(process);
 				} while (strData != strXml && strXml != string.Empty);
 
-				CanBeTerminatedByAnyMarshaller marshaller8 = new CanBeTerminatedByAnyMarshaller();
+				CanBeTerminatedByAnyMarshaller canBeTerminatedByAnyMarshaller = new CanBeTerminatedByAnyMarshaller();
 				XmlUtil.ExtractValueBetweenTags(strContents.ToString(), "CanBeTerminatedByAnyList", out strData);
 				strXml = strData;
 				do
 				{
 					strData = strXml;
-                    CanBeTerminatedByAny process = (CanBeTerminatedByAny)marshaller8.Deserialize(strData, ref strXml);
+                    CanBeTerminatedByAny process = (CanBeTerminatedByAny)canBeTerminatedByAnyMarshaller.Deserialize(strData, ref strXml);
 					if (process == null)
 						break;
 					m_CanBeTerminatedByAnyList.Add(process);
@@ -394,67 +394,67 @@ namespace MinoNix.AntiHook.RulesEditor
             // Every list gets start and end tags even when it holds no entries.
             string strContents = XmlUtil.GetStartTag("root") + strNewLine;
 
-            CInspectedProcessMarshaller marshaller1 = new CInspectedProcessMarshaller();
+            CInspectedProcessMarshaller inspectedProcessMarshaller = new CInspectedProcessMarshaller();
             strContents += "\t" + XmlUtil.GetStartTag("InspectedProcesses") + strNewLine;
             foreach (CInspectedProcess process in m_InspectedProcesses)
 			{
-				strContents += marshaller1.Serialize(process, nIndent);
+				strContents += inspectedProcessMarshaller.Serialize(process, nIndent);
 			}
             strContents += "\t" + XmlUtil.GetEndTag("InspectedProcesses") + strNewLine;
 
-            SuspiciousApplicationMarshaller marshaller2 = new SuspiciousApplicationMarshaller();
+            SuspiciousApplicationMarshaller suspiciousApplicationMarshaller = new SuspiciousApplicationMarshaller();
             strContents += "\t" + XmlUtil.GetStartTag("RegistryModifiers") + strNewLine;
 			foreach (SuspiciousApplication process in m_RegistryModifiers)
 			{
-				strContents += marshaller2.Serialize(process, nIndent);
+				strContents += suspiciousApplicationMarshaller.Serialize(process, nIndent);
 			}
             strContents += "\t" + XmlUtil.GetEndTag("RegistryModifiers") + strNewLine;
             strContents += "\t" + XmlUtil.GetStartTag("WindowsHookInstallers") + strNewLine;
 			foreach (SuspiciousApplication process in m_WindowsHookInstallers)
 			{
-				strContents += marshaller2.Serialize(process, nIndent);
+				strContents += suspiciousApplicationMarshaller.Serialize(process, nIndent);
 			}
             strContents += "\t" + XmlUtil.GetEndTag("WindowsHookInstallers") + strNewLine;
 
-            InitiatingProcessMarshaller marshaller3 = new InitiatingProcessMarshaller();
+            InitiatingProcessMarshaller initiatingProcessMarshaller = new InitiatingProcessMarshaller();
             strContents += "\t" + XmlUtil.GetStartTag("InitiatingProcessList") + strNewLine;
             foreach (InitiatingProcess process in m_InitiatingProcessList)
 			{
-				strContents += marshaller3.Serialize(process, nIndent);
+				strContents += initiatingProcessMarshaller.Serialize(process, nIndent);
 			}
             strContents += "\t" + XmlUtil.GetEndTag("InitiatingProcessList") + strNewLine;
 
-            CanStartAnyMarshaller marshaller5 = new CanStartAnyMarshaller();
+            CanStartAnyMarshaller canStartAnyMarshaller = new CanStartAnyMarshaller();
             strContents += "\t" + XmlUtil.GetStartTag("CanStartAnyList") + strNewLine;
             // The four Can...Any lists are iterated as GlobalActionProcess, and the shared
             // ObjectDataToXml writes them.
             foreach (GlobalActionProcess process in m_CanStartAnyList)
 			{
-				strContents += marshaller5.Serialize(process, nIndent);
+				strContents += canStartAnyMarshaller.Serialize(process, nIndent);
 			}
             strContents += "\t" + XmlUtil.GetEndTag("CanStartAnyList") + strNewLine;
 
-            CanBeStartedByAnyMarshaller marshaller6 = new CanBeStartedByAnyMarshaller();
+            CanBeStartedByAnyMarshaller canBeStartedByAnyMarshaller = new CanBeStartedByAnyMarshaller();
             strContents += "\t" + XmlUtil.GetStartTag("CanBeStartedByAnyList") + strNewLine;
             foreach (GlobalActionProcess process in m_CanBeStartedByAnyList)
 			{
-				strContents += marshaller6.Serialize(process, nIndent);
+				strContents += canBeStartedByAnyMarshaller.Serialize(process, nIndent);
 			}
             strContents += "\t" + XmlUtil.GetEndTag("CanBeStartedByAnyList") + strNewLine;
 
-            CanTerminateAnyMarshaller marshaller7 = new CanTerminateAnyMarshaller();
+            CanTerminateAnyMarshaller canTerminateAnyMarshaller = new CanTerminateAnyMarshaller();
             strContents += "\t" + XmlUtil.GetStartTag("CanTerminateAnyList") + strNewLine;
             foreach (GlobalActionProcess process in m_CanTerminateAnyList)
 			{
-				strContents += marshaller7.Serialize(process, nIndent);
+				strContents += canTerminateAnyMarshaller.Serialize(process, nIndent);
 			}
             strContents += "\t" + XmlUtil.GetEndTag("CanTerminateAnyList") + strNewLine;
 
-            CanBeTerminatedByAnyMarshaller marshaller8 = new CanBeTerminatedByAnyMarshaller();
+            CanBeTerminatedByAnyMarshaller canBeTerminatedByAnyMarshaller = new CanBeTerminatedByAnyMarshaller();
             strContents += "\t" + XmlUtil.GetStartTag("CanBeTerminatedByAnyList") + strNewLine;
             foreach (GlobalActionProcess process in m_CanBeTerminatedByAnyList)
 			{
-				strContents += marshaller8.Serialize(process, nIndent);
+				strContents += canBeTerminatedByAnyMarshaller.Serialize(process, nIndent);
 			}
             strContents += "\t" + XmlUtil.GetEndTag("CanBeTerminatedByAnyList") + strNewLine;
 

@@ -128,13 +128,13 @@ namespace MinoNix.AntiHook.RulesEditor
                 {
                     // Key is "host:module", so the same module under the same host produces only
                     // one rule even if the database lists it more than once.
-                    string hash1 = string.Format("{0}:{1}", inspProc.FullModuleName, InspModule.FullModuleName);
-                    if (!tblDllBeingLoaded.ContainsKey(hash1))
+                    string moduleKey = string.Format("{0}:{1}", inspProc.FullModuleName, InspModule.FullModuleName);
+                    if (!tblDllBeingLoaded.ContainsKey(moduleKey))
                     {
-                        tblDllBeingLoaded.Add(hash1, hash1);
+                        tblDllBeingLoaded.Add(moduleKey, moduleKey);
 
-                        RuleEntryDllBeingLoaded ruleEntry1 = new RuleEntryDllBeingLoaded(UseCasesDllBeingLoaded, cnt, inspProc, InspModule);
-                        UseCasesDllBeingLoaded.Add(ruleEntry1);
+                        RuleEntryDllBeingLoaded ruleEntry = new RuleEntryDllBeingLoaded(UseCasesDllBeingLoaded, cnt, inspProc, InspModule);
+                        UseCasesDllBeingLoaded.Add(ruleEntry);
                         ++cnt;
                     }
                 }
@@ -144,12 +144,12 @@ namespace MinoNix.AntiHook.RulesEditor
                 {
                     // Kept in a separate table from the module keys, so a host that both loads and
                     // modifies the same file still gets one rule of each kind.
-                    string hash2 = string.Format("{0}:{1}", inspProc.FullModuleName, AtkProcs.FullModuleName);
-                    if (!tblModificationBeingDone.ContainsKey(hash2))
+                    string processKey = string.Format("{0}:{1}", inspProc.FullModuleName, AtkProcs.FullModuleName);
+                    if (!tblModificationBeingDone.ContainsKey(processKey))
                     {
-                        tblModificationBeingDone.Add(hash2, hash2);
-                        RuleEntryProcessBeingModified ruleEntry2 = new RuleEntryProcessBeingModified(UseCasesModificationBeingDone, cnt, inspProc, AtkProcs);
-                        UseCasesModificationBeingDone.Add(ruleEntry2);
+                        tblModificationBeingDone.Add(processKey, processKey);
+                        RuleEntryProcessBeingModified ruleEntry = new RuleEntryProcessBeingModified(UseCasesModificationBeingDone, cnt, inspProc, AtkProcs);
+                        UseCasesModificationBeingDone.Add(ruleEntry);
                         ++cnt;
                     }
                 }
@@ -180,12 +180,12 @@ namespace MinoNix.AntiHook.RulesEditor
                     RegistryTarget regTarg = new RegistryTarget(regMod.AdditionalInfo, xmlEntityType);
                     // Created with the startup list as owner even for driver installs; only the
                     // Add below sends those to the driver list.
-                    RuleEntryRegistryModification ruleEntry3 = new RuleEntryRegistryModification(UseCasesLoadAtStartup, cnt, regMod, regTarg);
+                    RuleEntryRegistryModification ruleEntry = new RuleEntryRegistryModification(UseCasesLoadAtStartup, cnt, regMod, regTarg);
 
                     if (regMod.XmlEntityType != XmlEntityType.DriverIsBeingInstalled)
-                        UseCasesLoadAtStartup.Add(ruleEntry3);
+                        UseCasesLoadAtStartup.Add(ruleEntry);
                     else
-                        UseCasesDriverIsBeingInstalled.Add(ruleEntry3);
+                        UseCasesDriverIsBeingInstalled.Add(ruleEntry);
 
                     ++cnt;
                 }
@@ -193,8 +193,8 @@ namespace MinoNix.AntiHook.RulesEditor
                 foreach (SuspiciousApplication winHook in m_dbmgr.WindowsHookInstallers)
                 {
                     WindowsHookTarget winHookTarg = new WindowsHookTarget(winHook.ActionText, winHook.AdditionalInfo);
-                    RuleEntryWindowsHook ruleEntry4 = new RuleEntryWindowsHook(UseCasesWindowsHook, cnt, winHook, winHookTarg);
-                    UseCasesWindowsHook.Add(ruleEntry4);
+                    RuleEntryWindowsHook ruleEntry = new RuleEntryWindowsHook(UseCasesWindowsHook, cnt, winHook, winHookTarg);
+                    UseCasesWindowsHook.Add(ruleEntry);
                     ++cnt;
                 }
             }
@@ -207,8 +207,8 @@ namespace MinoNix.AntiHook.RulesEditor
                 foreach (string key in initProc.ProcessCreatedTerminatedMap.Keys)
                 {
                     ProcessCreatedTerminated procCT = initProc.ProcessCreatedTerminatedMap[key] as ProcessCreatedTerminated;
-                    RuleEntryCreatedTerminated ruleEntry5 = new RuleEntryCreatedTerminated(UseCasesProcessCreatedTerminated, cnt, initProc, procCT);
-                    UseCasesProcessCreatedTerminated.Add(ruleEntry5);
+                    RuleEntryCreatedTerminated ruleEntry = new RuleEntryCreatedTerminated(UseCasesProcessCreatedTerminated, cnt, initProc, procCT);
+                    UseCasesProcessCreatedTerminated.Add(ruleEntry);
                     ++cnt;
                 }
             }
@@ -218,29 +218,29 @@ namespace MinoNix.AntiHook.RulesEditor
                 foreach (CanStartAny csa in m_dbmgr.CanStartAnyList)
                 {
                     // These global rules have no target, so null is passed in that position.
-                    RuleEntryCanStartAny ruleEntry6 = new RuleEntryCanStartAny(UseCasesCanStartAny, cnt, csa, null);
-                    UseCasesCanStartAny.Add(ruleEntry6);
+                    RuleEntryCanStartAny ruleEntry = new RuleEntryCanStartAny(UseCasesCanStartAny, cnt, csa, null);
+                    UseCasesCanStartAny.Add(ruleEntry);
                     ++cnt;
                 }
 
                 foreach (CanBeStartedByAny csba in m_dbmgr.CanBeStartedByAnyList)
                 {
-                    RuleEntryCanBeStartedByAny ruleEntry7 = new RuleEntryCanBeStartedByAny(UseCasesCanBeStartedByAny, cnt, csba, null);
-                    UseCasesCanBeStartedByAny.Add(ruleEntry7);
+                    RuleEntryCanBeStartedByAny ruleEntry = new RuleEntryCanBeStartedByAny(UseCasesCanBeStartedByAny, cnt, csba, null);
+                    UseCasesCanBeStartedByAny.Add(ruleEntry);
                     ++cnt;
                 }
 
                 foreach (CanTerminateAny cta in m_dbmgr.CanTerminateAnyList)
                 {
-                    RuleEntryCanTerminateAny ruleEntry8 = new RuleEntryCanTerminateAny(UseCasesCanTerminateAny, cnt, cta, null);
-                    UseCasesCanTerminateAny.Add(ruleEntry8);
+                    RuleEntryCanTerminateAny ruleEntry = new RuleEntryCanTerminateAny(UseCasesCanTerminateAny, cnt, cta, null);
+                    UseCasesCanTerminateAny.Add(ruleEntry);
                     ++cnt;
                 }
 
                 foreach (CanBeTerminatedByAny ctba in m_dbmgr.CanBeTerminatedByAnyList)
                 {
-                    RuleEntryCanBeTerminatedByAny ruleEntry9 = new RuleEntryCanBeTerminatedByAny(UseCasesCanBeTerminatedByAny, cnt, ctba, null);
-                    UseCasesCanBeTerminatedByAny.Add(ruleEntry9);
+                    RuleEntryCanBeTerminatedByAny ruleEntry = new RuleEntryCanBeTerminatedByAny(UseCasesCanBeTerminatedByAny, cnt, ctba, null);
+                    UseCasesCanBeTerminatedByAny.Add(ruleEntry);
                     ++cnt;
                 }
             }
