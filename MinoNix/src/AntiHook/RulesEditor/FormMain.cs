@@ -105,7 +105,7 @@ namespace MinoNix.AntiHook.RulesEditor
 					myStream = myAssembly.GetManifestResourceStream(resourceName);
 					if(myStream != null)
 					{
-						myImage = (Image)(Image.FromStream(myStream));
+						myImage = Image.FromStream(myStream);
 						if(myImage != null)
 							htImages.Add(bitmapName, myImage);
 						myImage = null;
@@ -831,11 +831,11 @@ namespace MinoNix.AntiHook.RulesEditor
 		{
 			DataGrid currentGrid = null;
 			TabPage tabPage = m_TabControl.TabPages[0];
-			foreach(Control Control in tabPage.Controls)
+			foreach(Control control in tabPage.Controls)
 			{
-				if(Control is DataGrid)
+				if(control is DataGrid)
 				{
-					currentGrid = Control as DataGrid;
+					currentGrid = control as DataGrid;
 					break;
 				}
 			}
@@ -849,15 +849,13 @@ namespace MinoNix.AntiHook.RulesEditor
 		/// </summary>
 		private RuleEntry GetCurrentRuleEntry()
 		{
-			RuleEntry enlResult = null;
 			RuleEntryList enlSource;
 			DataGrid grid = GetCurrentDataGrid();
 			// Unboxing fails if the grid was never registered by one of the InitializeGrid
 			// methods.
 			int numColumn = (int)m_htDatagridToNumColumn[grid];
 			int ruleID = (int)grid[grid.CurrentRowIndex, numColumn - 1];
-			enlResult = RuleEditor.Instance.GetRuleEntryById(ruleID, out enlSource);
-			return enlResult;
+			return RuleEditor.Instance.GetRuleEntryById(ruleID, out enlSource);
 		}
 
 
@@ -987,7 +985,7 @@ namespace MinoNix.AntiHook.RulesEditor
 			{
 				dataGrid.MouseUp += new MouseEventHandler(this.DataGrid_MouseUp);
 				dataGrid.MouseDown += new MouseEventHandler(this.DataGrid_MouseDown);
-				m_htDatagridToMouseEvents.Add(dataGrid, (bool)true);
+				m_htDatagridToMouseEvents.Add(dataGrid, true);
 			}
 
 			DataGridTableStyle mainDataTableStyle = new DataGridTableStyle();
@@ -1088,7 +1086,7 @@ namespace MinoNix.AntiHook.RulesEditor
 			{
 				dataGrid.MouseUp += new MouseEventHandler(this.DataGrid_MouseUp);
 				dataGrid.MouseDown += new MouseEventHandler(this.DataGrid_MouseDown);
-				m_htDatagridToMouseEvents.Add(dataGrid, (bool)true);
+				m_htDatagridToMouseEvents.Add(dataGrid, true);
 			}
 
 			DataGridTableStyle mainDataTableStyle = new DataGridTableStyle();
@@ -1168,7 +1166,7 @@ namespace MinoNix.AntiHook.RulesEditor
 			{
 				dataGrid.MouseUp += new MouseEventHandler(this.DataGrid_MouseUp);
 				dataGrid.MouseDown += new MouseEventHandler(this.DataGrid_MouseDown);
-				m_htDatagridToMouseEvents.Add(dataGrid, (bool)true);
+				m_htDatagridToMouseEvents.Add(dataGrid, true);
 			}
 
 			DataGridTableStyle mainDataTableStyle = new DataGridTableStyle();
@@ -1247,7 +1245,7 @@ namespace MinoNix.AntiHook.RulesEditor
 			{
 				dataGrid.MouseUp += new MouseEventHandler(this.DataGrid_MouseUp);
 				dataGrid.MouseDown += new MouseEventHandler(this.DataGrid_MouseDown);
-				m_htDatagridToMouseEvents.Add(dataGrid, (bool)true);
+				m_htDatagridToMouseEvents.Add(dataGrid, true);
 			}
 
 			DataGridTableStyle mainDataTableStyle = new DataGridTableStyle();
@@ -1333,7 +1331,7 @@ namespace MinoNix.AntiHook.RulesEditor
 			{
 				dataGrid.MouseUp += new MouseEventHandler(this.DataGrid_MouseUp);
 				dataGrid.MouseDown += new MouseEventHandler(this.DataGrid_MouseDown);
-				m_htDatagridToMouseEvents.Add(dataGrid, (bool)true);
+				m_htDatagridToMouseEvents.Add(dataGrid, true);
 			}
 
 			DataGridTableStyle mainDataTableStyle = new DataGridTableStyle();
@@ -1419,7 +1417,7 @@ namespace MinoNix.AntiHook.RulesEditor
 			{
 				dataGrid.MouseUp += new MouseEventHandler(this.DataGrid_MouseUp);
 				dataGrid.MouseDown += new MouseEventHandler(this.DataGrid_MouseDown);
-				m_htDatagridToMouseEvents.Add(dataGrid, (bool)true);
+				m_htDatagridToMouseEvents.Add(dataGrid, true);
 			}
 
 			DataGridTableStyle mainDataTableStyle = new DataGridTableStyle();
@@ -1827,12 +1825,12 @@ namespace MinoNix.AntiHook.RulesEditor
 			if(index < 0 || index >= m_slTabPages.Count)
 				 throw new ArgumentException("Index out of Range.");
 
-			TabPage tabPage = m_slTabPages[(int)index] as TabPage;
+			TabPage tabPage = m_slTabPages[index] as TabPage;
 			if(m_TabControl.SelectedTab != tabPage)
 			{
 				// Each icon is expected to occupy two controls in the rules panel with its label
 				// second, so icon 3 reads control 7. The label text becomes the tab caption.
-				System.Windows.Forms.Label lblCurrent = m_ipRules.Controls[(int)index * 2 + 1] as System.Windows.Forms.Label;
+				System.Windows.Forms.Label lblCurrent = m_ipRules.Controls[index * 2 + 1] as System.Windows.Forms.Label;
 				tabPage.Text = lblCurrent.Text;
 				m_TabControl.SuspendLayout();
 				// On the first call after CreateStagingTabControl the tab control is empty, so the
