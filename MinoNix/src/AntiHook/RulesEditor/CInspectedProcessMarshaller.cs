@@ -138,7 +138,6 @@ namespace MinoNix.AntiHook.RulesEditor
 					if (inspectedModulesXml != string.Empty)
 					{
 						string tempXml = inspectedModulesXml;
-						string remainingModulesXml = string.Empty;
 						string oldTempXml = string.Empty;
 						// The loop stops at the end of the text, when the text stops shrinking, or
 						// at the first element that fails to parse. The remaining entries are
@@ -166,7 +165,6 @@ namespace MinoNix.AntiHook.RulesEditor
 					if (attackedProcessesXml != string.Empty)
 					{
 						string tempXml = attackedProcessesXml;
-						string remainingProcessesXml = string.Empty;
 						string oldTempXml = string.Empty;
 						// This uses the same progress guard as the module loop, so an unparseable
 						// entry ends the list without an infinite loop.

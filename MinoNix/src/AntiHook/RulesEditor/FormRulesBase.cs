@@ -351,7 +351,6 @@ namespace MinoNix.AntiHook.RulesEditor
 
 			string commandLine = string.Empty;
 			if (m_RuleEntry.Target is CAttackedProcess) {
-				CAttackedProcess attpro = m_RuleEntry.Target as CAttackedProcess;
 				commandLine = string.Empty;
 			}
 			if (fi.Exists) {

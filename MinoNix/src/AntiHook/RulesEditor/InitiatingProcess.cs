@@ -38,8 +38,7 @@ namespace MinoNix.AntiHook.RulesEditor
 		/// </summary>
 		public ProcessBase GetProcessByName(string processName)
 		{
-			ProcessBase pObject = this[processName] as ProcessBase;
-			return(pObject);
+			return(this[processName] as ProcessBase);
 		}
 
 		public ProcessBase GetProcessByName(
@@ -48,8 +47,7 @@ namespace MinoNix.AntiHook.RulesEditor
 			// The key has the form "operation-number:name". For example, operation value 1 with
 			// "app.exe" gives "1:app.exe".
 			string processKey = string.Format("{0}:{1}",(int)operation, processName);
-			ProcessBase pObject = this[processKey] as ProcessBase;
-			return(pObject);
+			return(this[processKey] as ProcessBase);
 		}
 	}
 
@@ -92,7 +90,6 @@ namespace MinoNix.AntiHook.RulesEditor
 				if (processesBeingCreatedXml != string.Empty)
 				{
 					string tempXml = processesBeingCreatedXml;
-					string remainingProcessesXml = string.Empty;
 					string oldTempXml = string.Empty;
 					// Stops when the text is empty, when it stops shrinking, or at the first
 					// element that fails to parse.
@@ -161,8 +158,6 @@ namespace MinoNix.AntiHook.RulesEditor
 			ProcessCreatedTerminatedType operation, string processName)
 		{
 			string processKey = string.Format("{0}:{1}",(int)operation, processName);
-			ProcessCreatedTerminated processCreatedTerminated = 
-				m_ProcessCreatedTerminatedMap[processKey] as ProcessCreatedTerminated;
 
 			// Removing a key that is absent has no effect.
 			m_ProcessCreatedTerminatedMap.Remove(processKey);

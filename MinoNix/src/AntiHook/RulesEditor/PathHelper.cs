@@ -165,8 +165,7 @@ namespace MinoNix.AntiHook.RulesEditor
 			// then is the lower-cased form returned.
 			if (input.ToLower() != _input)
 			{
-				input = _input;
-				return input;
+				return _input;
 			}
 
 			FileInfo fileInfo = null;
@@ -262,8 +261,7 @@ namespace MinoNix.AntiHook.RulesEditor
 
 			if (input.ToLower() != _input)
 			{
-				input = _input;
-				return input;
+				return _input;
 			}
 
 			int indexLastBackSlash

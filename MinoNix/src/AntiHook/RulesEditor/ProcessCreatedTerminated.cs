@@ -77,8 +77,7 @@ namespace MinoNix.AntiHook.RulesEditor
             // The numeric operation prefixes the key so one module can hold both a created and a
             // terminated rule. Created gives "0:" plus FullModuleName, and Terminated gives "1:"
             // plus FullModuleName.
-            string key = string.Format("{0}:{1}", (int)m_Operation, FullModuleName);
-            return key;
+            return string.Format("{0}:{1}", (int)m_Operation, FullModuleName);
         }
         #endregion
 

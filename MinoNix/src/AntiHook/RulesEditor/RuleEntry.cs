@@ -219,13 +219,9 @@ namespace MinoNix.AntiHook.RulesEditor
 		{
 			get
 			{
-				bool result = false;
-
 				// A cast to the wrong type gives null here and throws NullReferenceException; the
 				// target must be a CInspectedModule.
-				result = (m_Target as CInspectedModule).CanLoadIt;
-
-				return result;
+				return (m_Target as CInspectedModule).CanLoadIt;
 			}
 			set
 			{
@@ -237,11 +233,7 @@ namespace MinoNix.AntiHook.RulesEditor
 		{
 			get
 			{
-				bool result = false;
-
-				result = (m_Target as CInspectedModule).ApplyToAll;
-
-				return result;
+				return (m_Target as CInspectedModule).ApplyToAll;
 			}
 			set
 			{
@@ -299,11 +291,7 @@ namespace MinoNix.AntiHook.RulesEditor
 		{
 			get
 			{
-				bool result = false;
-
-				result = (m_Target as CAttackedProcess).CanAccessIt;
-
-				return result;
+				return (m_Target as CAttackedProcess).CanAccessIt;
 			}
 			set
 			{
@@ -315,11 +303,7 @@ namespace MinoNix.AntiHook.RulesEditor
 		{
 			get
 			{
-				bool result = false;
-
-				result = (m_Target as CAttackedProcess).ApplyToAll;
-
-				return result;
+				return (m_Target as CAttackedProcess).ApplyToAll;
 			}
 			set
 			{
@@ -393,11 +377,7 @@ namespace MinoNix.AntiHook.RulesEditor
 		{
 			get
 			{
-				bool result = false;
-
-				result = (m_Host as SuspiciousApplication).Allowed;
-
-				return result;
+				return (m_Host as SuspiciousApplication).Allowed;
 			}
 			set
 			{
@@ -573,11 +553,7 @@ namespace MinoNix.AntiHook.RulesEditor
 		{
 			get
 			{
-				bool result = false;
-				
-				result = (m_Host as SuspiciousApplication).Allowed;
-
-				return result;
+				return (m_Host as SuspiciousApplication).Allowed;
 			}
 			set
 			{
@@ -646,11 +622,7 @@ namespace MinoNix.AntiHook.RulesEditor
 		{
 			get
 			{
-				bool result = false;
-
-				result = (m_Target as ProcessCreatedTerminated).Allow;
-
-				return result;
+				return (m_Target as ProcessCreatedTerminated).Allow;
 			}
 			set
 			{
@@ -800,11 +772,7 @@ namespace MinoNix.AntiHook.RulesEditor
 		{
 			get
 			{
-				bool result = false;
-
-				result = (m_Host as CanStartAny).Allow;
-
-				return result;
+				return (m_Host as CanStartAny).Allow;
 			}
 			set
 			{
@@ -850,11 +818,7 @@ namespace MinoNix.AntiHook.RulesEditor
 		{
 			get
 			{
-				bool result = false;
-
-				result = (m_Host as CanBeStartedByAny).Allow;
-
-				return result;
+				return (m_Host as CanBeStartedByAny).Allow;
 			}
 			set
 			{
@@ -900,11 +864,7 @@ namespace MinoNix.AntiHook.RulesEditor
 		{
 			get
 			{
-				bool result = false;
-
-				result = (m_Host as CanTerminateAny).Allow;
-
-				return result;
+				return (m_Host as CanTerminateAny).Allow;
 			}
 			set
 			{
@@ -950,11 +910,7 @@ namespace MinoNix.AntiHook.RulesEditor
 		{
 			get
 			{
-				bool result = false;
-
-				result = (m_Host as CanBeTerminatedByAny).Allow;
-
-				return result;
+				return (m_Host as CanBeTerminatedByAny).Allow;
 			}
 			set
 			{
