@@ -147,11 +147,11 @@ namespace InstallerHelper
             string assemblyPath;
             assemblyPath = Context.Parameters["assemblypath"];
             fi = new FileInfo(assemblyPath);
-            string direcotyPath = fi.DirectoryName;
+            string directoryPath = fi.DirectoryName;
             action = Context.Parameters["action"];
 			if(action == "uninstall")
 			{
-				DeleteFilesOnUninstall(direcotyPath);
+				DeleteFilesOnUninstall(directoryPath);
 			}
 			base.Uninstall (stateSaver);
 		}
